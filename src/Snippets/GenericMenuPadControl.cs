@@ -6,11 +6,6 @@ using Microsoft.Xna.Framework;
 
 namespace Snippets
 {
-    public struct GenericMenuPadControlStatus
-    {
-        public Vector2 pos;
-		public Vector2 size;
-    }
 	/// <summary>
 	/// Static menu cursor for gamepads: a highlight rectangle that slides between the options drawn
 	/// this frame; every menu shares this one state.

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System;
@@ -154,7 +153,7 @@ namespace TordeNo
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="args">The <see cref="System.EventArgs"/> instance containing the event data.</param>
-        protected override void OnExiting(object sender, EventArgs args)
+        protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             g.mainFSM.OnExiting();
             base.OnExiting(sender, args);
@@ -246,7 +245,7 @@ namespace TordeNo
             // Draw semitransparent black overlay if needed.
             if (areControlsLocked())
             {
-                Snippets.Tools.beginGuiSpriteBatch();
+                GTools.beginGuiSpriteBatch();
                 Snippets.RectangleDrawer.draw(g.guiSpriteBatch, new Rectangle(0,0, g.guiWidth, g.guiHeight), new Color(0, 0, 0, 192));
                 g.guiSpriteBatch.End();
             }            

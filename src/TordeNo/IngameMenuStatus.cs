@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Input;
 
 using Snippets;
 using Snippets.Gamepads;
-using Snippets.Menu;
 
 using FarseerPhysics;
 using FarseerPhysics.Dynamics;

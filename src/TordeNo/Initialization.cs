@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TordeNo.Light;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -8,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using FarseerPhysics.Factories;
 using Dictionary = System.Collections.Generic.Dictionary<string, object>;
 using Globals = TordeNo.g;
-using Assert = Snippets.Assert;
 using Snippets;
 using TordeNo.Gui;
 using TordeNo.Networking;

@@ -9,7 +9,6 @@ using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Dynamics.Joints;
 using FarseerPhysics.Common;
 using FarseerPhysics.Dynamics.Contacts;
-using RubeLoader;
 using Microsoft.Xna.Framework.Graphics;
 
 

@@ -5,7 +5,6 @@ using FarseerPhysics.Dynamics;
 using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Dynamics.Joints;
 using FarseerPhysics.Common;
-using RubeLoader;
 using FarseerPhysics.Factories;
 using Globals = TordeNo.g;
 

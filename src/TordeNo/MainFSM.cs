@@ -129,8 +129,8 @@ namespace TordeNo
 			// The greeting is queued before the adverts are configured and before the menu becomes
 			// active.
 			TordeNo.Networking.NetSend.hello();
-			if (g.kakAdvertManager != null)
-				g.kakAdvertManager.setAdvertConfiguration(g.cfg.adCfg.getAdvertString(), SetAdConf.Delayed);
+			if (g.dorrarenAdvertManager != null)
+				g.dorrarenAdvertManager.setAdvertConfiguration(g.cfg.adCfg.getAdvertString(), SetAdConf.Delayed);
 			initMainMenu();
 		}
 
@@ -157,9 +157,9 @@ namespace TordeNo
 				// only set in endLoadingStartMenu.
 				if (g.status != FSMStatus.FSM_INITIALIZE && g.status != FSMStatus.FSM_LOAD_P1 && g.status != FSMStatus.FSM_LOAD_P2 && g.status != FSMStatus.FSM_LOAD_END)
 				{
-					if (g.kakAdvertManager != null)
+					if (g.dorrarenAdvertManager != null)
 					{
-						g.kakAdvertManager.update(g.tordeNoTime, g.cfg.noAdvertsPurchased);
+						g.dorrarenAdvertManager.update(g.tordeNoTime, g.cfg.noAdvertsPurchased);
 					}
 					if (g.intAdManager != null)
 					{
@@ -331,10 +331,10 @@ namespace TordeNo
 					g.spriteBatch.End();
 				}
 			}
-			if (g.kakAdvertManager != null)
+			if (g.dorrarenAdvertManager != null)
 			{
 				GTools.beginGuiSpriteBatch(SpriteSortMode.Deferred);
-				g.kakAdvertManager.draw(g.tordeNoTime, g.cfg.noAdvertsPurchased);
+				g.dorrarenAdvertManager.draw(g.tordeNoTime, g.cfg.noAdvertsPurchased);
 				g.guiSpriteBatch.End();
 
 			}

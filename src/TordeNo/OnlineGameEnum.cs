@@ -27,6 +27,7 @@ namespace TordeNo.Networking
     /// </summary>
     public enum NetFlags
     {
+        NONE = 0,
         IsImportant = 1 << 0,
         MinimizeDataSent = 1 << 3,//8
         FirstInLine = 1 << 4 ,//16

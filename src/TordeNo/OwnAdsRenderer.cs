@@ -66,7 +66,7 @@ namespace TordeNo
         public override void Draw(TordeNoTime gt)
         {
             // Begins the GUI batch but ends spriteBatch, so the two must refer to the same batch.
-            Tools.beginGuiSpriteBatch();
+            GTools.beginGuiSpriteBatch();
             MenuMain.drawBackground(true);
             RectangleDrawer.draw(Globals.guiSpriteBatch, new Rectangle(0, 0, Globals.guiWidth, Globals.guiHeight), new Color(0x00, 0x00, 0x00, 128));
             MenuGenerator.RtDraw();

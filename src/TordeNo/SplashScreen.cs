@@ -2,13 +2,9 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Graphics;
-using Android.Graphics.Drawables;
-using Android.Media;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Java.Lang;
 using Snippets;
 using System.Threading.Tasks;
 

@@ -7,7 +7,6 @@ using Android;
 using Android.App;
 using Android.Widget;
 using Android.Util;
-using Java.Lang;
 using TordeNo;
 using TordeNo.Networking;
 
@@ -32,7 +31,7 @@ namespace TordeNo
 			this.IsFixedTimeStep = false;
 			this.IsMouseVisible = true;
 		}
-		protected override void OnExiting(object sender, System.EventArgs args)
+		protected override void OnExiting(object sender, ExitingEventArgs args)
 		{
 			// The deactivation handler runs first, then the state machine saves again and marks
 			// exit mode.

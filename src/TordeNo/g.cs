@@ -5,7 +5,6 @@ using FarseerPhysics;
 using FarseerPhysics.Dynamics;
 using TordeNo.Menu;
 using TordeNo.Networking;
-using TordeNo.Purchasing;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

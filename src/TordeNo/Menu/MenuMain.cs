@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FarseerPhysics.Factories;
 using FarseerPhysics.Dynamics;
-using FarseerPhysics.Dynamics.Obsolete;
 using Snippets;
 using TordeNo.Gui;
 

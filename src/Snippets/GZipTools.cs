@@ -1,0 +1,10 @@
+namespace Snippets
+{
+	public interface IGZipTools
+	{
+	}
+
+	public class ImplGZipTools : IGZipTools
+	{
+	}
+}
