@@ -29,6 +29,21 @@ namespace Snippets
         RightAlign = 1 << 3,    //8
         Scale = 1 << 5, //32
         FixedFont = 1 << 6, //64
+        VCenter = 1 << 4, //16
+        MultiLine = 1 << 7, //128
+        NoScale = 1 << 8, //256
+        Shadow = 1 << 9, //512
+        BorderOut = 1 << 10, //1024
+        Center = Centered,
+        CenterX = Centered,
+        HCenter = Centered,
+        CenterY = VCenter,
+        Middle = VCenter,
+        VerticallyCentered = VCenter,
+        RightAligned = RightAlign,
+        LayoutNameLeft = RightAlign,
+        ScaleWithFont = Scale,
+        CenteredScale = Centered | Scale,
     }
 
     /// <summary>

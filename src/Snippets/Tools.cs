@@ -3,10 +3,12 @@ using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
+using Android.App;
+using Android.Content;
 
 namespace Snippets
 {
-	public static partial class Tools
+	public static class Tools
 	{
 		public static Vector2 clamp(Vector2 v, Vector2 min, Vector2 max)
 		{
@@ -97,6 +99,39 @@ namespace Snippets
 			{
 				return null;
 			}
+		}
+
+		/// <summary>
+		/// An Android dialog with one OK button, shown on the UI thread.
+		/// </summary>
+		public static void asyncMessageBox(string title, string text)
+		{
+			PlatformThreadTools.runOnUIThread(() =>
+				new AlertDialog.Builder(TordeNo.g.activity).SetTitle(title).SetMessage(text).SetPositiveButton("OK", (s, e) => { }).Show());
+		}
+
+		/// <summary>
+		/// An Android dialog with a yes and a no button; the answer is handed to callback. The
+		/// dialog belongs to context, or to the game's activity when that is null.
+		/// </summary>
+		public static void asyncMessageQuestion(string title, string text, string yes, string no, Action<bool> callback, Context context)
+		{
+			Context owner = context ?? TordeNo.g.activity;
+			PlatformThreadTools.runOnUIThread(() =>
+				new AlertDialog.Builder(owner).SetTitle(title).SetMessage(text).SetCancelable(false)
+					.SetPositiveButton(yes, (s, e) => callback(true))
+					.SetNegativeButton(no, (s, e) => callback(false)).Show());
+		}
+
+		/// <summary>
+		/// Opens the store page of the package named, or of this app when the name is empty.
+		/// </summary>
+		public static void rateGame(string packageName)
+		{
+			if (string.IsNullOrEmpty(packageName))
+				packageName = TordeNo.g.androidPackageName;
+			Intent intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + packageName));
+			PlatformThreadTools.runOnUIThread(() => TordeNo.g.activity.StartActivity(intent));
 		}
 	}
 }

@@ -151,6 +151,25 @@ namespace TordeNo
         }       
     }
 
+    class BombObject : GameObject
+    {
+        /// <summary>
+        /// Sets the removal flag first, then shows the bomb flying to the bomb counter, which adds
+        /// it on arrival.
+        /// </summary>
+        public void convertToSprite()
+        {
+            removeFromGameFlag = true;
+            Body b = instance.bodyList[0];
+            Vector2 c = AngleHelper.rotate2DAngle(instance.imageList[0].center, b.Rotation);
+
+            BombSprite bomb = new BombSprite(0.3f);
+            bomb.position = FarseerManager.worldToScreen(b.Position + c);
+            bomb.rect = ObjectsGfx.bomb;
+            g.level.spriteList.Add(bomb);
+        }
+    }
+
     public class StaticLevelObject : GameObject
     {
        
