@@ -265,7 +265,8 @@ namespace Snippets
 					{
 						maker=maker.Substring(0,dot);
 					}
-					g.activity.StartActivity(new Intent(Intent.ActionView,Android.Net.Uri.Parse("market://search?q="+maker)));
+					Intent intent=new Intent(Intent.ActionView,Android.Net.Uri.Parse("market://search?q="+maker));
+					PlatformThreadTools.runOnUIThread(() => g.activity.StartActivity(intent));
 					break;
 				case "back":
 					playBackSound();
