@@ -45,6 +45,7 @@ namespace Microsoft.Xna.Framework
 	/// The left button pressed, held and moved, and released gives a touch Pressed, Moved and
 	/// Released at the mouse's place in the window, through TouchPanel's internal
 	/// AddEvent(int id, TouchLocationState state, Vector2 position), which also makes the gestures.
+	/// Each frame it also runs what other threads posted to the UI thread.
 	/// </summary>
 	class MouseTouchScreen : GameComponent
 	{
@@ -61,6 +62,7 @@ namespace Microsoft.Xna.Framework
 
 		public override void Update(GameTime gameTime)
 		{
+			AndroidHost.runPosted();
 			MouseState mouse = Mouse.GetState();
 			Vector2 position = new Vector2(mouse.X, mouse.Y);
 			bool pressed = mouse.LeftButton == ButtonState.Pressed;

@@ -23,6 +23,7 @@ namespace Android.App
 		static Activity current;
 		static BlockingCollection<Action> mainThreadWork = new BlockingCollection<Action>();
 		static bool ended;
+		static int mainThreadId = -1;
 
 		class HostContext : Context
 		{
@@ -37,6 +38,7 @@ namespace Android.App
 		public static void run(Assembly appAssembly, string[] args)
 		{
 			app = appAssembly;
+			mainThreadId = Environment.CurrentManagedThreadId;
 			Intent launch = new Intent();
 			string referrer = null;
 			for (int i = 0; i + 1 < args.Length; i++)
@@ -116,6 +118,26 @@ namespace Android.App
 			Console.WriteLine("Opening " + intent.Data);
 			lock (opened)
 				opened.Add(intent.Data.ToString());
+		}
+
+		/// <summary>
+		/// Runs the action on the main thread, as Android's UI thread looper does: at once when called
+		/// there (or when no host runs), else queued for the host's loop or, while a game runs, for
+		/// its next frame.
+		/// </summary>
+		internal static void post(Action action)
+		{
+			if (mainThreadId == -1 || Environment.CurrentManagedThreadId == mainThreadId)
+				action();
+			else
+				mainThreadWork.Add(action);
+		}
+
+		internal static void runPosted()
+		{
+			Action action;
+			while (mainThreadWork.TryTake(out action))
+				action();
 		}
 
 		internal static Context context()

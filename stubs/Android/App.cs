@@ -57,12 +57,11 @@ namespace Android.App
 		}
 
 		/// <summary>
-		/// Runs the action at once on the calling thread: MonoGame's game loop owns the main thread
-		/// here, so there is no separate UI thread to post to.
+		/// Runs the action on the main thread, which is the UI thread here (MonoGame's game loop owns it).
 		/// </summary>
 		public void RunOnUiThread(Action action)
 		{
-			action();
+			AndroidHost.post(action);
 		}
 
 		public virtual void SetContentView(View view)

@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using Android.App;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using TordeNo;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TordeNo.Tests
+{
+	/// <summary>
+	/// The game, started once per test run as a user starts it (through the Android host, on a
+	/// thread of its own, which is its main thread), with the game server stand-in on loopback
+	/// behind http_proxy and a HOME of its own. Tests run their code on the game's thread between
+	/// frames, through the activity's RunOnUiThread.
+	/// </summary>
+	static class App
+	{
+		public static readonly string home = Path.Combine(Path.GetTempPath(), "tordeno-tests-" + Environment.ProcessId);
+		public static int serverPort;
+		static Thread mainThread;
+		static readonly object startLock = new object();
+
+		public static void start()
+		{
+			lock (startLock)
+			{
+				if (mainThread != null)
+					return;
+				Directory.CreateDirectory(Path.Combine(home, "Documents"));
+				Environment.SetEnvironmentVariable("HOME", home);
+				startServer();
+				mainThread = new Thread(() => AndroidHost.run(typeof(SplashScreen).Assembly, new[] { "--extra", "notId=7", "--referrer", "utm_source=tests" }));
+				mainThread.IsBackground = true;
+				mainThread.Start();
+				waitUntil(() => g.status == FSMStatus.FSM_MENU && g.activity != null, 60);
+			}
+		}
+
+		static void startServer()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			serverPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			string hello = Path.Combine(home, "hello.txt");
+			File.WriteAllLines(hello, new[] { "country=PT", "logLevel=0", "acpb=true" });
+			MethodInfo main = Assembly.Load("GameServer").EntryPoint;
+			Thread server = new Thread(() => main.Invoke(null, new object[] { new[] { "--port", serverPort.ToString(), "--hello", hello } }));
+			server.IsBackground = true;
+			server.Start();
+			Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + serverPort);
+		}
+
+		public static void waitUntil(Func<bool> condition, int seconds = 20)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!condition())
+			{
+				Assert.True(DateTime.Now < end, "timed out waiting");
+				Thread.Sleep(20);
+			}
+		}
+
+		/// <summary>
+		/// Runs the function on the game's thread between two frames and returns its result.
+		/// </summary>
+		public static T run<T>(Func<T> function)
+		{
+			T result = default(T);
+			Exception error = null;
+			ManualResetEventSlim done = new ManualResetEventSlim();
+			g.activity.RunOnUiThread(() =>
+			{
+				try { result = function(); }
+				catch (Exception e) { error = e; }
+				done.Set();
+			});
+			Assert.True(done.Wait(30000), "the game thread did not answer");
+			if (error != null)
+				throw new Exception("on the game thread", error);
+			return result;
+		}
+
+		public static void run(Action action)
+		{
+			run(() => { action(); return true; });
+		}
+
+		public static void frames(int count)
+		{
+			int target = g.nFrames + count;
+			waitUntil(() => g.nFrames >= target);
+		}
+
+		static MethodInfo addEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static,
+			null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
+		static int touchId = 1000;
+
+		/// <summary>
+		/// A finger put down and lifted at a GUI point (the screen is the GUI's 480x800 here), as the
+		/// touch screen reports it; the game sees the tap on a later frame.
+		/// </summary>
+		public static void tap(int x, int y)
+		{
+			int id = Interlocked.Increment(ref touchId);
+			Vector2 p = new Vector2(x, y);
+			run(() => addEvent.Invoke(null, new object[] { id, TouchLocationState.Pressed, p }));
+			frames(2);
+			run(() => addEvent.Invoke(null, new object[] { id, TouchLocationState.Released, p }));
+			frames(3);
+		}
+	}
+}
