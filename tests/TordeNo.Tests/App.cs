@@ -93,6 +93,16 @@ namespace TordeNo.Tests
 			run(() => { action(); return true; });
 		}
 
+		/// <summary>
+		/// Starts the app if needed and puts it back on a fresh main menu, as after loading.
+		/// </summary>
+		public static void mainMenu()
+		{
+			start();
+			run(() => g.mainFSM.initMainMenu(false));
+			frames(3);
+		}
+
 		public static void frames(int count)
 		{
 			int target = g.nFrames + count;
