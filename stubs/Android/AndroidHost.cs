@@ -39,6 +39,8 @@ namespace Android.App
 		{
 			app = appAssembly;
 			mainThreadId = Environment.CurrentManagedThreadId;
+			// An app's own files folder always exists on Android; here it is the user's documents folder.
+			Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
 			Intent launch = new Intent();
 			string referrer = null;
 			for (int i = 0; i + 1 < args.Length; i++)
