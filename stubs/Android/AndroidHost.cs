@@ -39,6 +39,9 @@ namespace Android.App
 		{
 			app = appAssembly;
 			mainThreadId = Environment.CurrentManagedThreadId;
+			// Android gives each app a files folder that exists (MyDocuments there); here it is
+			// $HOME/Documents, which .NET reports as "" (the current folder) until it exists.
+			Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
 			Intent launch = new Intent();
 			string referrer = null;
 			for (int i = 0; i + 1 < args.Length; i++)
