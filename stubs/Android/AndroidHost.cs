@@ -39,7 +39,8 @@ namespace Android.App
 		{
 			app = appAssembly;
 			mainThreadId = Environment.CurrentManagedThreadId;
-			// An app's own files folder always exists on Android; here it is the user's documents folder.
+			// Android gives each app a files folder that exists (MyDocuments there); here it is
+			// $HOME/Documents, which .NET reports as "" (the current folder) until it exists.
 			Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
 			Intent launch = new Intent();
 			string referrer = null;
