@@ -1,7 +1,10 @@
 // Stand-in for Google Play services' Mobile Ads SDK before v20 (Android.Gms.Ads of
 // Xamarin.GooglePlayServices.Ads). No network: an interstitial reports loaded as soon as it is asked
-// to load and closed as soon as it is shown; a banner records whether it is shown.
+// to load and, once shown, closed a second later on the main thread (as if the user closed it); a
+// banner records whether it is shown.
 using System;
+using System.Threading.Tasks;
+using Android.App;
 using Android.Content;
 using Android.Views;
 
@@ -80,9 +83,12 @@ namespace Android.Gms.Ads
 			if (!IsLoaded)
 				return;
 			IsLoaded = false;
-			Console.WriteLine("Interstitial ad " + AdUnitId + " shown and closed");
-			if (AdListener != null)
-				AdListener.OnAdClosed();
+			Console.WriteLine("Interstitial ad " + AdUnitId + " shown");
+			Task.Delay(1000).ContinueWith(t => AndroidHost.post(() =>
+			{
+				if (AdListener != null)
+					AdListener.OnAdClosed();
+			}));
 		}
 
 		public void Dispose()
