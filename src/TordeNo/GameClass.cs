@@ -339,6 +339,8 @@ namespace TordeNo {
 		 */
 		void drawScoreboards() {
 			int sY = 88;
+			// The font keeps the colour of the last print: TextManager's fading one.
+			g.defaultFont.setDefaultColor(Color.White);
 
 			if(!g.partida.isOnlineGame) {
 				g.defaultFont.setScale(0.7f);
