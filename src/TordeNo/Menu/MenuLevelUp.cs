@@ -32,6 +32,7 @@ namespace TordeNo.Menu
 					g.defaultFont.setDefaultColor(Color.Gray);
 				g.defaultFont.print(g.guiSpriteBatch, x, y + 70, "I", PrintFlags.CenterX | PrintFlags.CenterY);
 			}
+			g.defaultFont.setDefaultColor(Color.White);
 			g.defaultFont.setScale(0.4f);
 			g.defaultFont.print(g.guiSpriteBatch, mx, y + 48, desc, PrintFlags.Centered | PrintFlags.MultiLine);
 

@@ -63,6 +63,7 @@ namespace TordeNo.Menu{
             MenuGenerator.RtDraw();
             GTools.beginGuiSpriteBatch(SpriteSortMode.Deferred,null,SamplerState.LinearWrap,null,null);
             g.defaultFont.setScale(0.7f);
+            g.defaultFont.setDefaultColor(Color.White);
             // The iOS text is the default; the other text is used only when sobRateUs is set.
             string text=g.t("rate_text_ios");
             if(g.sobRateUs)
