@@ -93,6 +93,15 @@ namespace Android.App
 			}
 		}
 
+		/// <summary>
+		/// True while a dialog waits for its answer: it has the touch screen then.
+		/// </summary>
+		internal static bool isShowing()
+		{
+			lock (shown)
+				return shown.Exists(d => !d.answered);
+		}
+
 		static void readAnswers()
 		{
 			string line;

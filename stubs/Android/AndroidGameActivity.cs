@@ -45,7 +45,8 @@ namespace Microsoft.Xna.Framework
 	/// The left button pressed, held and moved, and released gives a touch Pressed, Moved and
 	/// Released at the mouse's place in the window, through TouchPanel's internal
 	/// AddEvent(int id, TouchLocationState state, Vector2 position), which also makes the gestures.
-	/// Each frame it also runs what other threads posted to the UI thread.
+	/// While a dialog waits for its answer, the game gets no touches. Each frame it also runs what
+	/// other threads posted to the UI thread.
 	/// </summary>
 	class MouseTouchScreen : GameComponent
 	{
@@ -65,7 +66,7 @@ namespace Microsoft.Xna.Framework
 			AndroidHost.runPosted();
 			MouseState mouse = Mouse.GetState();
 			Vector2 position = new Vector2(mouse.X, mouse.Y);
-			bool pressed = mouse.LeftButton == ButtonState.Pressed;
+			bool pressed = mouse.LeftButton == ButtonState.Pressed && !AlertDialog.isShowing();
 			if (pressed && !down)
 			{
 				touchId++;
