@@ -105,6 +105,12 @@ namespace Snippets
     }
 
         private static void applyBlastImpulse(Body body, Vector2 blastCenter, Vector2 applyPoint, float blastPower) {
+            // Away from the blast, weakening with the square of the distance; a body right on the
+            // centre has no direction to be pushed in.
+            Vector2 dir = applyPoint - blastCenter;
+            float distance = dir.Length();
+            if (distance == 0) return;
+            body.ApplyLinearImpulse(dir / distance * (blastPower / (distance * distance)));
         }
 
         public static AABB computeBoundingBox(Body body) {
