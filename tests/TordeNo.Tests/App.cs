@@ -40,6 +40,8 @@ namespace TordeNo.Tests
 				mainThread.IsBackground = true;
 				mainThread.Start();
 				waitUntil(() => g.status == FSMStatus.FSM_MENU && g.activity != null, 60);
+				// The main menu first shows an interstitial, which covers the screen for a second.
+				waitUntil(() => !run(() => g.intAdManager.adDisplayRequiresBlackScreen()));
 			}
 		}
 
