@@ -128,5 +128,19 @@ namespace TordeNo.Tests
 			run(() => addEvent.Invoke(null, new object[] { id, TouchLocationState.Released, p }));
 			frames(3);
 		}
+
+		/// <summary>
+		/// Taps until the tap has done its work: on a loaded machine a frame can take so long that
+		/// the touch lasts past MonoGame's hold time and is seen as a hold, not a tap.
+		/// </summary>
+		public static void tap(Func<Vector2> at, Func<bool> done)
+		{
+			for (int i = 0; i < 5 && !run(done); i++)
+			{
+				Vector2 p = run(at);
+				tap((int)p.X, (int)p.Y);
+			}
+			Assert.True(run(done), "the tap did nothing");
+		}
 	}
 }

@@ -39,15 +39,9 @@ namespace TordeNo.Tests
 			App.mainMenu();
 		}
 
-		/// <summary>
-		/// Taps until the tap has done its work: on a loaded machine a frame can take so long that
-		/// the touch lasts past MonoGame's hold time and is seen as a hold, not a tap.
-		/// </summary>
 		static void tap(int x, int y, Func<bool> done)
 		{
-			for (int i = 0; i < 5 && !App.run(done); i++)
-				App.tap(x, y);
-			Assert.True(App.run(done));
+			App.tap(() => new Vector2(x, y), done);
 		}
 
 		static bool on<T>()

@@ -26,24 +26,7 @@ namespace TordeNo.Tests
 		{
 			App.mainMenu();
 			App.run(() => g.stats.offlineGamesPlayed = Math.Max(1, g.stats.offlineGamesPlayed));
-			tap(() => new Vector2(240, 315), () => g.status == FSMStatus.FSM_PLAYING);
-		}
-
-		/// <summary>
-		/// Taps until the tap has done its work: on a loaded machine a frame can take so long that
-		/// the touch is seen as a hold.
-		/// </summary>
-		static void tap(Func<Vector2> at, Func<bool> done)
-		{
-			for (int i = 0; i < 5; i++)
-			{
-				Vector2 p = App.run(at);
-				App.tap((int)p.X, (int)p.Y);
-				App.frames(3);
-				if (App.run(done))
-					return;
-			}
-			Assert.Fail("the tap did nothing");
+			App.tap(() => new Vector2(240, 315), () => g.status == FSMStatus.FSM_PLAYING);
 		}
 
 		/// <summary>
@@ -52,7 +35,7 @@ namespace TordeNo.Tests
 		static void tapBelow()
 		{
 			int bombs = App.run(() => g.partida.nBombs);
-			tap(() => FarseerManager.worldToScreen(g.RUBE.ragdollBody.Position) + new Vector2(0, 96), () => g.partida.nBombs < bombs);
+			App.tap(() => FarseerManager.worldToScreen(g.RUBE.ragdollBody.Position) + new Vector2(0, 96), () => g.partida.nBombs < bombs);
 		}
 
 		/// <summary>
@@ -164,7 +147,7 @@ namespace TordeNo.Tests
 				Assert.Equal(IngameMenuStatus.PauseMenu, g.partida.ingameMenuStatus);
 				Assert.Equal(p, g.RUBE.ragdollBody.Position);
 			});
-			tap(() => new Vector2(240, 365), () => g.partida.ingameMenuStatus == IngameMenuStatus.None && !g.pauseMode);
+			App.tap(() => new Vector2(240, 365), () => g.partida.ingameMenuStatus == IngameMenuStatus.None && !g.pauseMode);
 			App.run(() => g.backPressed = true);
 			App.waitUntil(() => App.run(() => g.partida.ingameMenuStatus == IngameMenuStatus.PauseMenu && g.pauseMode));
 			App.run(() => g.backPressed = true);
