@@ -117,15 +117,17 @@ namespace TordeNo.Tests
 
 		/// <summary>
 		/// A finger put down and lifted at a GUI point (the screen is the GUI's 480x800 here), as the
-		/// touch screen reports it; the game sees the tap on a later frame.
+		/// touch screen reports a quick tap between two frames; the game sees it on the next frame.
 		/// </summary>
 		public static void tap(int x, int y)
 		{
 			int id = Interlocked.Increment(ref touchId);
 			Vector2 p = new Vector2(x, y);
-			run(() => addEvent.Invoke(null, new object[] { id, TouchLocationState.Pressed, p }));
-			frames(2);
-			run(() => addEvent.Invoke(null, new object[] { id, TouchLocationState.Released, p }));
+			run(() =>
+			{
+				addEvent.Invoke(null, new object[] { id, TouchLocationState.Pressed, p });
+				addEvent.Invoke(null, new object[] { id, TouchLocationState.Released, p });
+			});
 			frames(3);
 		}
 
