@@ -1,6 +1,9 @@
 // Stand-in for MonoGame's Android Microsoft.Xna.Framework.AndroidGameActivity. Here the touch screen is
-// the mouse: SetContentView connects it to the running game.
+// the mouse, and the device's Back button is the keyboard's Escape key: SetContentView connects both to
+// the running game.
+using System;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Android.App;
 using Android.Util;
 using Android.Views;
@@ -46,16 +49,29 @@ namespace Microsoft.Xna.Framework
 	/// Released at the mouse's place in the window, through TouchPanel's internal
 	/// AddEvent(int id, TouchLocationState state, Vector2 position), which also makes the gestures.
 	/// While a dialog waits for its answer, the game gets no touches. Each frame it also runs what
-	/// other threads posted to the UI thread.
+	/// other threads posted to the UI thread. Escape is the device's Back button: MonoGame reads Back
+	/// from the first game pad, so each time the key goes down, the Back button of an SDL virtual game
+	/// controller is pressed for one frame.
 	/// </summary>
 	class MouseTouchScreen : GameComponent
 	{
+		const int SDL_JOYSTICK_TYPE_GAMECONTROLLER = 1, SDL_CONTROLLER_BUTTON_BACK = 4;
+
+		[DllImport("libSDL2-2.0.so.0")]
+		static extern int SDL_JoystickAttachVirtual(int type, int naxes, int nbuttons, int nhats);
+		[DllImport("libSDL2-2.0.so.0")]
+		static extern IntPtr SDL_JoystickOpen(int deviceIndex);
+		[DllImport("libSDL2-2.0.so.0")]
+		static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+
 		static MethodInfo addEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static,
 			null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
 
 		int touchId;
 		bool down;
 		Vector2 last;
+		IntPtr pad = SDL_JoystickOpen(SDL_JoystickAttachVirtual(SDL_JOYSTICK_TYPE_GAMECONTROLLER, 6, 15, 0));
+		bool escapeDown;
 
 		public MouseTouchScreen(Game game) : base(game)
 		{
@@ -78,6 +94,9 @@ namespace Microsoft.Xna.Framework
 				touch(TouchLocationState.Released, position);
 			down = pressed;
 			last = position;
+			bool escape = Keyboard.GetState().IsKeyDown(Keys.Escape);
+			SDL_JoystickSetVirtualButton(pad, SDL_CONTROLLER_BUTTON_BACK, (byte)(escape && !escapeDown ? 1 : 0));
+			escapeDown = escape;
 		}
 
 		void touch(TouchLocationState state, Vector2 position)
