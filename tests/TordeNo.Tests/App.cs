@@ -133,16 +133,20 @@ namespace TordeNo.Tests
 
 		/// <summary>
 		/// Taps until the tap has done its work: on a loaded machine a frame can take so long that
-		/// the touch lasts past MonoGame's hold time and is seen as a hold, not a tap.
+		/// the touch lasts past MonoGame's hold time and is seen as a hold, not a tap. The work is
+		/// checked once after each tap: the game may undo it a frame later (a bomb that reaches the
+		/// counter after a tap used one), and that is not a tap that did nothing.
 		/// </summary>
 		public static void tap(Func<Vector2> at, Func<bool> done)
 		{
-			for (int i = 0; i < 5 && !run(done); i++)
+			bool worked = run(done);
+			for (int i = 0; i < 5 && !worked; i++)
 			{
 				Vector2 p = run(at);
 				tap((int)p.X, (int)p.Y);
+				worked = run(done);
 			}
-			Assert.True(run(done), "the tap did nothing");
+			Assert.True(worked, "the tap did nothing");
 		}
 	}
 }

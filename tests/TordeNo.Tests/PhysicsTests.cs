@@ -69,10 +69,11 @@ namespace TordeNo.Tests
 			tapBelow();
 			App.waitUntil(() => App.run(() => g.partida.nBombs == 9 && g.RUBE.ragdollBody.Position.Y > 3));
 			Assert.Equal(IngameMenuStatus.None, App.run(() => g.partida.ingameMenuStatus));
-			// Bombs and stars he picks up on the way give more bombs.
+			// Bombs and stars he picks up on the way give more bombs. A star that reaches the counter
+			// after free fall began still adds one, but from then on taps are ignored.
 			App.waitUntil(() =>
 			{
-				if (App.run(() => g.partida.nBombs) > 0)
+				if (App.run(() => g.partida.nBombs > 0 && !g.partida.freeFallMode))
 					tapBelow();
 				return App.run(() => g.partida.freeFallMode);
 			}, 60);
