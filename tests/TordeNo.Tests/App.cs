@@ -132,10 +132,9 @@ namespace TordeNo.Tests
 		}
 
 		/// <summary>
-		/// Taps until the tap has done its work: on a loaded machine a frame can take so long that
-		/// the touch lasts past MonoGame's hold time and is seen as a hold, not a tap. The work is
-		/// checked once after each tap: the game may undo it a frame later (a bomb that reaches the
-		/// counter after a tap used one), and that is not a tap that did nothing.
+		/// Taps until the tap has done its work, five times at most. The work is checked once after
+		/// each tap: the game may undo it a frame later (a bomb that reaches the counter after a tap
+		/// used one), and that is not a tap that did nothing.
 		/// </summary>
 		public static void tap(Func<Vector2> at, Func<bool> done)
 		{
