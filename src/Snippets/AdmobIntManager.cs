@@ -41,12 +41,9 @@ namespace Snippets{
         {
             if(key=="intg")
             {
-                if(interstitial!=null)
-                {
-                    // A new unit id applies only to the current ad; the next fetchAd resets it to
-                    // adUnitID.
-                    interstitial.AdUnitId=configuration;
-                }
+                // An interstitial takes its unit id only once, so the new one is kept for the next
+                // fetchAd.
+                adUnitID=configuration;
             }
         }
         public void OnAdLoaded()

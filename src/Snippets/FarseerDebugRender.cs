@@ -63,10 +63,8 @@ namespace Snippets
                 if (j >= pol.Vertices.Count()) {
                     j = 0;
                 }
-                // The vertex Y is negated here but not in the edge renderer, so the two shape
-                // types follow different axis conventions.
-                Vector2 p0 = worldToScreen(pol.Vertices[i].X.rotate2DAngle(-pol.Vertices[i].Y, rotation) + pos);
-                Vector2 p1 = worldToScreen(pol.Vertices[j].X.rotate2DAngle(-pol.Vertices[j].Y, rotation) + pos);
+                Vector2 p0 = worldToScreen(pol.Vertices[i].X.rotate2DAngle(pol.Vertices[i].Y, rotation) + pos);
+                Vector2 p1 = worldToScreen(pol.Vertices[j].X.rotate2DAngle(pol.Vertices[j].Y, rotation) + pos);
                 LineRenderer.DrawLine(TordeNo.g.spriteBatch, g.tex.line2Texture, p0, p1, cWire);
             }
         }

@@ -55,7 +55,7 @@ namespace Snippets
     /// </summary>
     public void replaceMenu(GenericMenu menu)
     {
-      if(currentMenu>=MaxStackedMenus)
+      if(currentMenu>MaxStackedMenus)
       {
         return;
       }
@@ -89,17 +89,20 @@ namespace Snippets
         }
       }
 
-      currentMenu--;
-      menuStack[currentMenu].OnDeactivated(true);
+      // An empty stack has nothing to pop: the main menu is added alone.
+      if(currentMenu>0)
+      {
+        currentMenu--;
+        menuStack[currentMenu].OnDeactivated(true);
+      }
 
-      if(currentMenu==0)      // Only true if we just popped the start menu
+      if(currentMenu==0)      // Only true if we just popped the start menu, or the stack was empty
       {
         // The new main menu becomes the only entry and is activated by addMenu, so it must not be
         // activated again below.
         addMenu(mainMenu);
       }
-
-      if(currentMenu>0)
+      else if(currentMenu>0)
       {
         menuStack[currentMenu-1].OnActivated(true);
       }

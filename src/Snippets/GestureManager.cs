@@ -46,13 +46,12 @@ namespace Snippets
 			{
 				GestureSample gs = TouchPanel.ReadGesture();
 
-				// Only Position is mapped to GUI space; Position2 just gets the Y offset, and the
-				// deltas are kept as read.
+				// Both positions are mapped to GUI space, and the deltas are scaled to it.
 				gs = new GestureSample(gs.GestureType, gs.Timestamp,
 					_coordConv.screenToGUI(new Vector2(gs.Position.X ,gs.Position.Y)) + new Vector2(0,extraYOffset),
-					gs.Position2 + new Vector2(0,extraYOffset),
-					gs.Delta,
-					gs.Delta2);
+					_coordConv.screenToGUI(gs.Position2) + new Vector2(0,extraYOffset),
+					screenDeltaToGame(gs.Delta),
+					screenDeltaToGame(gs.Delta2));
 
 				gestureList.Add(gs);
 				_hasTouchPanelBeenUsed = true;

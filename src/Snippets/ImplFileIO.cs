@@ -36,6 +36,7 @@ namespace Snippets
 
       MemoryStream ms = new MemoryStream();
       s.CopyTo(ms);
+      s.Dispose();
       // Copying into a fresh stream sized to the data leaves position at 0 and capacity equal to
       // length, so callers read from the start.
       ms = new MemoryStream(ms.ToArray());

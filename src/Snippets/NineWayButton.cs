@@ -23,13 +23,12 @@ namespace Snippets
 			// The index is row*3+column: 0-2 top, 3-5 middle, 6-8 bottom. Example: x1Cut 10, x2Cut
 			// -10, width 100 gives columns of width 10, 80 and 10.
 			Rectangle[] rects = new Rectangle[9];
-			// Only strictly negative values count from the far edge. A value of zero is used as
-			// given.
-			if (x2Cut < 0)
+			// Zero or negative values count from the far edge, so zero leaves no right column.
+			if (x2Cut <= 0)
 			{
 				x2Cut = width + x2Cut;
 			}
-			if (y2Cut < 0)
+			if (y2Cut <= 0)
 			{
 				y2Cut = height + y2Cut;
 			}
@@ -204,7 +203,7 @@ namespace Snippets
 				// The tiled edges use the unscaled piece sizes, unlike the corners, so they line
 				// up only when texScale is 1.
 				drawResizablePartTiled(batch, x, t0_y2, rects[3].Width, vLimit, 3, color);
-				drawResizablePartTiled(batch, x + width - rects[2].Width, t0_y2, rects[3].Width, vLimit, 5, color);
+				drawResizablePartTiled(batch, x + width - rects[2].Width, t0_y2, rects[5].Width, vLimit, 5, color);
 			}
 			else
 			{
@@ -216,7 +215,7 @@ namespace Snippets
 			{
 				int hLimit = t2_x1 - t0_x2;
 				drawResizablePartTiled(batch, t0_x2, y, hLimit, rects[0].Height, 1, color);
-				drawResizablePartTiled(batch, t0_x2, y + height - rects[7].Height, hLimit, rects[0].Height, 7, color);
+				drawResizablePartTiled(batch, t0_x2, y + height - rects[7].Height, hLimit, rects[7].Height, 7, color);
 			}
 			else
 			{

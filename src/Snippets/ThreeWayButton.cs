@@ -20,7 +20,7 @@ namespace Snippets
 			// Pieces span the full texture height. Example: x1Cut 16, x2Cut 19, width 20 gives
 			// widths 16, 3 and 1.
 			Rectangle[] rects = new Rectangle[3];
-			if (x2Cut < 0)
+			if (x2Cut <= 0)
 			{
 				x2Cut = width + x2Cut;
 			}

@@ -249,7 +249,6 @@ namespace TordeNo
                 Snippets.RectangleDrawer.draw(g.guiSpriteBatch, new Rectangle(0,0, g.guiWidth, g.guiHeight), new Color(0, 0, 0, 192));
                 g.guiSpriteBatch.End();
             }            
-            base.Draw(gameTime);
         }
 
         /// <summary>
@@ -330,7 +329,7 @@ namespace TordeNo
                 g.GraphicsDevice.SetRenderTarget(null);
                 
                 g.GraphicsDevice.Clear(clearColor);
-                g.guiSpriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, null);
+                g.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, null);
                 if (bgTex != null)
                 {
                     g.spriteBatch.Draw(bgTex, new Rectangle(0,0,cx,cy), srcRect, Color.White);
@@ -393,7 +392,7 @@ namespace TordeNo
             g.GraphicsDevice.SetRenderTarget(null);
 
             g.GraphicsDevice.Clear(clearColor);
-            g.guiSpriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, null);
+            g.spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, null);
             if (bgTex != null)
             {
                 g.spriteBatch.Draw(bgTex, new Rectangle(0, 0, cx, cy), srcRect, Color.White);

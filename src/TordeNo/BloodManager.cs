@@ -147,9 +147,9 @@ namespace TordeNo
                     }
                 }                                
             }
-            // Swap-removal copies the last particle into slot i without rechecking it, so a copied
-            // particle that is also marked survives until the next frame.
-            for (i = 0; i < maxUsedParticle; i++)
+            // Backwards, so the last particle that swap-removal copies into slot i was already
+            // checked.
+            for (i = maxUsedParticle - 1; i >= 0; i--)
             {
                 if (bloodParticleList[i].toBeRemoved)
                 {

@@ -84,8 +84,8 @@ namespace TordeNo
 
         public static void getInfoForLevel(int nLevel, out int minExp, out int maxExp)
         {
-            // From level 31 up, the top is open, capped at 2^30.
-            if (nLevel >= 31)
+            // From level 32 up, the top is open, capped at 2^30.
+            if (nLevel >= 32)
             {
                 minExp = expLevels[31];
                 maxExp = 1073741824;

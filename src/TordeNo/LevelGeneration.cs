@@ -122,13 +122,14 @@ namespace TordeNo
             }
         }
         /// <summary>
-        /// Above height 200 one platform type is left out; this uses cpp, not the seeded generator.
+        /// Above height 200 one platform type is left out; the seeded generator picks, so online
+        /// players get the same platforms.
         /// </summary>
         static int getRandomPlatformType(int height)
         {
             if (height > 200)
-                return cpp.randBetween(0, 2);
-            return cpp.randBetween(0, 3);
+                return (int)rand.fRandBetween(0, 2);
+            return (int)rand.fRandBetween(0, 3);
         }
         /// <summary>
         /// Iterates backwards so RemoveAt does not skip items.

@@ -62,7 +62,6 @@ namespace TordeNo
 
 			g.AndroidAssets = Assets;
 			g.activity = this;
-			base.OnCreate(bundle);
 			// Lets shared code post actions to the Android UI thread through this activity.
 			PlatformThreadTools.setUIFunc(myRunOnUIThread);
 			DisplayMetrics displaymetrics = new DisplayMetrics();

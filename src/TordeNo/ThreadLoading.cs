@@ -18,19 +18,25 @@ namespace TordeNo
         }
 
         /// <summary>
-        /// Returns an iterator, so most of secondLoadObj runs later as the caller enumerates it.
-        /// Exceptions thrown during that enumeration are not caught by this try.
+        /// Steps secondLoadObj as the caller enumerates this, so the try sees each step's
+        /// exceptions.
         /// </summary>
         public static IEnumerable<bool> secondLoadObject()
         {
-            try
+            IEnumerator<bool> steps = thisObj.secondLoadObj().GetEnumerator();
+            while (true)
             {
-                return thisObj.secondLoadObj();
-            }
-            catch (Exception ex)
-            {
-                Snippets.Tools.forceExit(ex.Message);
-                return null;
+                try
+                {
+                    if (!steps.MoveNext())
+                        yield break;
+                }
+                catch (Exception ex)
+                {
+                    Snippets.Tools.forceExit(ex.Message);
+                    yield break;
+                }
+                yield return steps.Current;
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Android.App;
 using Android.Gms.Ads;
 using Microsoft.Xna.Framework.Graphics;
@@ -60,12 +61,19 @@ namespace TordeNo.Tests
 				g.ownAds.reloadOwnAdInformation(10, "PT");
 				IntAdManager m = new IntAdManager(ref g.cfg.intAdCfg);
 				m.registerAdvertType(new OwnAdsIntManager());
-				m.registerAdvertType(new AdmobIntManager("unit"));
+				m.registerAdvertType(admob = new AdmobIntManager("unit"));
 				m.setTimeBetweenAds(3);
 				m.setAdvertConfiguration("{intOrder}o,g\n");
 				g.intAdManager = m;
 			});
 			App.waitUntil(() => App.run(() => g.intAdManager.isAdAvailable()));
+		}
+
+		static AdmobIntManager admob;
+
+		static string admobUnit()
+		{
+			return App.run(() => ((InterstitialAd)typeof(AdmobIntManager).GetField("interstitial", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(admob)).AdUnitId);
 		}
 
 		static bool blackScreen()
@@ -105,8 +113,10 @@ namespace TordeNo.Tests
 			interstitials(false);
 			App.run(() => g.mainFSM.initMainMenu());
 			Assert.True(blackScreen());
-			// Closed, the game goes on and fetches another.
+			// Closed, the game goes on and fetches another, with the unit id configured meanwhile.
+			App.run(() => g.intAdManager.setAdvertConfiguration("{intg}configured\n"));
 			App.waitUntil(() => !blackScreen() && App.run(() => g.intAdManager.isAdAvailable()));
+			Assert.Equal("configured", admobUnit());
 			App.run(() => g.mainFSM.initMainMenu());
 			Assert.False(blackScreen());
 		}

@@ -111,7 +111,7 @@ namespace TordeNo.Tests
 			waitUntil(() => g.nFrames >= target);
 		}
 
-		static MethodInfo addEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static,
+		internal static MethodInfo addEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static,
 			null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
 		static int touchId = 1000;
 

@@ -63,6 +63,44 @@ namespace TordeNo.Tests
 		}
 
 		[Fact]
+		public void aPinchOnAWindowOfAnotherSizeIsReportedInGUICoordinates()
+		{
+			App.mainMenu();
+			List<GestureSample> pinches = new List<GestureSample>();
+			AfterDraw probe = new AfterDraw(() => pinches.AddRange(GestureManager.gestureList.Where(s => s.GestureType == GestureType.Pinch)));
+			try
+			{
+				App.run(() => { g.graphics.PreferredBackBufferWidth = 360; g.graphics.PreferredBackBufferHeight = 720; g.graphics.ApplyChanges(); probe.Game.Components.Add(probe); });
+				App.frames(3);
+				// Two fingers spread apart by 30 pixels each: 40 GUI units on this window.
+				touch(TouchLocationState.Pressed, 90, 270);
+				touch(TouchLocationState.Moved, 60, 300);
+				touch(TouchLocationState.Released, 60, 300);
+				GestureSample pinch = App.run(() => pinches.Last());
+				Assert.Equal(new Vector2(400, 400), pinch.Position2);
+				Assert.Equal(new Vector2(40, 0), pinch.Delta2);
+			}
+			finally
+			{
+				App.run(() => { probe.Game.Components.Remove(probe); g.graphics.PreferredBackBufferWidth = 480; g.graphics.PreferredBackBufferHeight = 800; g.graphics.ApplyChanges(); });
+				App.mainMenu();
+			}
+		}
+
+		/// <summary>
+		/// Two fingers on the screen at y 360, at x1 and x2, for a few frames.
+		/// </summary>
+		static void touch(TouchLocationState state, int x1, int x2)
+		{
+			App.run(() =>
+			{
+				App.addEvent.Invoke(null, new object[] { 1, state, new Vector2(x1, 360) });
+				App.addEvent.Invoke(null, new object[] { 2, state, new Vector2(x2, 360) });
+			});
+			App.frames(3);
+		}
+
+		[Fact]
 		public void coordConvMapsALetterboxedRectangleOntoTheWholeGUI()
 		{
 			CoordConv c = new CoordConv();
@@ -89,7 +127,7 @@ namespace TordeNo.Tests
 				g.level.initializeLevel(false);
 				for (int i = 0; i < 12; i++)
 					LevelGeneration.update(100);
-				return string.Join(" ", g.level.objectList.Concat(g.level.stashObjectList).OrderBy(o => o.position.Y).Select(o => o.GetType().Name + o.position));
+				return string.Join(" ", g.level.objectList.Concat(g.level.stashObjectList).OrderBy(o => o.position.Y).Select(o => o.GetType().Name + Array.IndexOf(g.RUBE.platformPool, o.pool) + o.position));
 			});
 		}
 

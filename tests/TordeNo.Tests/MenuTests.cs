@@ -138,6 +138,41 @@ namespace TordeNo.Tests
 		}
 
 		[Fact]
+		public void theEndLevelBarOfEachLevelRunsFromItsThresholdToTheNext()
+		{
+			for (int level = 0; level <= 32; level++)
+			{
+				ExperienceManager.getInfoForLevel(level, out int min, out int max);
+				Assert.Equal(level, ExperienceManager.getCurrentLevel(min));
+				Assert.Equal(Math.Min(level + 1, 32), ExperienceManager.getCurrentLevel(max));
+			}
+		}
+
+		class CountedMenu : Snippets.GenericMenu
+		{
+			public static int activations;
+			public override void Initialize() { }
+			public override void Draw(Snippets.TordeNoTime gameTime) { }
+			public override void OnActivated(bool activatedWithBackButton) { activations++; base.OnActivated(activatedWithBackButton); }
+		}
+
+		[Fact]
+		public void backOffTheOnlyMenuOrAnEmptyStackOpensTheMainMenuOnce()
+		{
+			Snippets.GenericMenuManager menus = new Snippets.GenericMenuManager(typeof(CountedMenu));
+			App.run(() =>
+			{
+				menus.addMenu(new CountedMenu());
+				CountedMenu.activations = 0;
+				Assert.True(menus.back());
+				Assert.Equal(1, CountedMenu.activations);
+				menus.clear();
+				Assert.True(menus.back());
+				Assert.IsType<CountedMenu>(menus.getCurrentMenu());
+			});
+		}
+
+		[Fact]
 		public void aSkillAtEightIsAlreadyAtItsMaximum()
 		{
 			App.run(() => g.progress.attributeLevel[0] = 8);

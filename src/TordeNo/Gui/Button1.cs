@@ -30,7 +30,7 @@ class Button1{
 
         x-=(int)(width/2);
 
-        RectangleDrawer.draw(g.spriteBatch,new Rectangle(x,y,width,32),Color.White,-1);
+        RectangleDrawer.draw(g.spriteBatch,new Rectangle(x,y,width,32),buttonBaseColor[color],-1);
         f.setDefaultColor(Color.Yellow);
         
         f.print(g.spriteBatch,x+(width/2)+1,y+7,text,PrintFlags.Centered);

@@ -102,16 +102,23 @@ static class Menu
     }
 
     /// <summary>
-    /// The newest container is the current parent; with none, an empty rectangle at 0,0 is
-    /// returned.
+    /// The newest container that no pop marker has closed is the current parent; with none, an
+    /// empty rectangle at 0,0 is returned.
     /// </summary>
     public static Rectangle getCurrentContainerRect()
     {
+        int pops=0;
         for(int i=currentMenu.itemList.Count()-1;i>=0;i--)
         {
             if(currentMenu.itemList[i] is Container)
             {
-                return (currentMenu.itemList[i] as Container).rect;
+                Rectangle r=(currentMenu.itemList[i] as Container).rect;
+                if(r.Width==-1)
+                    pops++;
+                else if(pops>0)
+                    pops--;
+                else
+                    return r;
             }
         }
         return new Rectangle();
@@ -132,8 +139,8 @@ static class Menu
 
     public static void popContainer()
     {
-        // Pops by pushing a -1 marker container, which becomes the newest container and is offset
-        // from the current one rather than restoring the previous parent.
+        // Pops by pushing a -1 marker container, which closes the newest open container, so its
+        // parent is the current one again.
         pushContainer(new Rectangle(-1,-1,-1,-1));
     }
 

@@ -36,11 +36,13 @@ namespace TordeNo.Networking
 			{
 				try
 				{
-					var response = (HttpWebResponse)request.EndGetResponse(ar);
-				Stream st = response.GetResponseStream();
-				MemoryStream ms = new MemoryStream();
-				st.CopyTo(ms);
-				writeDownloadedFile(ms.ToArray(), url);
+					using (var response = (HttpWebResponse)request.EndGetResponse(ar))
+					using (Stream st = response.GetResponseStream())
+					{
+						MemoryStream ms = new MemoryStream();
+						st.CopyTo(ms);
+						writeDownloadedFile(ms.ToArray(), url);
+					}
 				}
 				catch (System.Exception) {
 				}

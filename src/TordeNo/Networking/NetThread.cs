@@ -44,6 +44,9 @@ namespace TordeNo.Networking
 			try { runThread(); }
 			catch { }
 			threadIsRunning = false;
+			// A message queued after the worker found nothing to send saw the flag still set.
+			if (!g.exitMode)
+				restartIfNotRunning();
 		}
 
 		static void runThread()
@@ -151,15 +154,12 @@ namespace TordeNo.Networking
 						return null;
 
 					cpp.sleep(100);
-					// After 30 s the call still blocks in EndGetResponse until the request ends,
-					// and then counts as a failure.
+					// After 30 s the request is aborted and counts as a failure.
 					if (g.tordeNoTime.totalMilis - startTime > 30000)
 					{
 						//we have checked more than 30 seconds. Not possible to wait much
-						using (WebResponse response = req.EndGetResponse(asyncResult))
-						{
-							return null;
-						}
+						req.Abort();
+						return null;
 					}
 				}
 

@@ -148,8 +148,7 @@ namespace TordeNo.Networking
 						else
 							Tools.asyncMessageBox("Online server", "Name changed");
 					}
-					// SET_NAME returns false even when handled, unlike HELLO.
-					break;
+					return true;
 
 				case "HELLO":
 					processHello(nm.response);
