@@ -43,13 +43,21 @@ namespace TordeNo.Tests
 			Assert.True(App.run(() => g.menuManager.getCurrentMenu() is MenuMain));
 		}
 
+		/// <summary>
+		/// Resizes the game's window, as a device of another screen size has it.
+		/// </summary>
+		static void window(int width, int height)
+		{
+			App.run(() => { g.graphics.PreferredBackBufferWidth = width; g.graphics.PreferredBackBufferHeight = height; g.graphics.ApplyChanges(); });
+		}
+
 		[Fact]
 		public void aTapOnAWindowOfAnotherSizeLandsOnTheButtonUnderIt()
 		{
 			App.mainMenu();
 			try
 			{
-				App.run(() => { g.graphics.PreferredBackBufferWidth = 360; g.graphics.PreferredBackBufferHeight = 720; g.graphics.ApplyChanges(); });
+				window(360, 720);
 				App.frames(3);
 				// HELP is at 240,385 on the GUI: 0.75 and 0.9 of that on this window.
 				App.tap(180, 347);
@@ -57,7 +65,7 @@ namespace TordeNo.Tests
 			}
 			finally
 			{
-				App.run(() => { g.graphics.PreferredBackBufferWidth = 480; g.graphics.PreferredBackBufferHeight = 800; g.graphics.ApplyChanges(); });
+				window(480, 800);
 				App.mainMenu();
 			}
 		}
@@ -70,7 +78,8 @@ namespace TordeNo.Tests
 			AfterDraw probe = new AfterDraw(() => pinches.AddRange(GestureManager.gestureList.Where(s => s.GestureType == GestureType.Pinch)));
 			try
 			{
-				App.run(() => { g.graphics.PreferredBackBufferWidth = 360; g.graphics.PreferredBackBufferHeight = 720; g.graphics.ApplyChanges(); probe.Game.Components.Add(probe); });
+				window(360, 720);
+				App.run(() => probe.Game.Components.Add(probe));
 				App.frames(3);
 				// Two fingers spread apart by 30 pixels each: 40 GUI units on this window.
 				touch(TouchLocationState.Pressed, 90, 270);
@@ -82,7 +91,8 @@ namespace TordeNo.Tests
 			}
 			finally
 			{
-				App.run(() => { probe.Game.Components.Remove(probe); g.graphics.PreferredBackBufferWidth = 480; g.graphics.PreferredBackBufferHeight = 800; g.graphics.ApplyChanges(); });
+				App.run(() => probe.Game.Components.Remove(probe));
+				window(480, 800);
 				App.mainMenu();
 			}
 		}
