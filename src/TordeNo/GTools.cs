@@ -59,9 +59,7 @@ namespace TordeNo
                 {
                     factorX = getAlphaForShadowTexture(nWidth, x, nMidaAreaLimpada);
                     factor = getAlphaForShadowTexture(nHeight, y, nMidaCentre) * factorX;
-                    // The row stride is hard-coded to 128, so it matches nWidth only while nWidth
-                    // stays 32 * 4.
-                    textureData[x + y * 128] = new Color(0, 0, 0, factor * 0.8f);
+                    textureData[x + y * nWidth] = new Color(0, 0, 0, factor * 0.8f);
                 }
             }
 
@@ -197,7 +195,7 @@ namespace TordeNo
         private static bool WithinEpsilon(float a, float b)
         {
             float num = a - b;
-            return ((-1.401298E-45f <= num) && (num <= float.Epsilon));
+            return ((-float.Epsilon <= num) && (num <= float.Epsilon));
         }
         /// <summary>
         /// Projects a point like Viewport.Project with a premultiplied matrix. Division by w is

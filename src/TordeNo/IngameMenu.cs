@@ -153,7 +153,7 @@ namespace TordeNo
             if(g.partida.countDownMode == false)
             {
                 g.partida.countDownMode = true;
-                g.partida.countDownTime = 15;
+                g.partida.countDownTime = g.OnlineCountDownTime;
             }
         }
         /// <summary>

@@ -110,7 +110,7 @@ namespace TordeNo
         public static void initialize()
         {
             ThreadLoading.firstLoadObject();           
-            g.ownAds.reloadOwnAdInformation(10, g.cfg.country);
+            g.ownAds.reloadOwnAdInformation(g.gameID, g.cfg.country);
             initializeAdverts();
             initializeInterstitials();
             Globals.game = new GameClass();
@@ -124,7 +124,7 @@ namespace TordeNo
             g.cfg.sessions++;
             if (g.cfg.firstInstalledVersion == -1)
                 g.cfg.firstInstalledVersion = 1;
-            g.ownAds.reloadOwnAdInformation(10, g.cfg.country);
+            g.ownAds.reloadOwnAdInformation(g.gameID, g.cfg.country);
         }
     }
 

@@ -45,7 +45,7 @@ namespace TordeNo
 			KMLWriter wr = new KMLWriter(new MemoryStream());
 
 			wr.writeProperty("a", "GD");
-			wr.writeProperty("gid", 10);
+			wr.writeProperty("gid", g.gameID);
 			wr.writeProperty("v", OnlineVersion);
 			wr.writeProperty("uid", g.anonymousUserId);
 			wr.writeProperty("st", 3);
@@ -131,7 +131,7 @@ namespace TordeNo
 			receivedPackets++;
 			KMLTree tree = KMLTree.createKMLTree(data);
 
-			if (tree.getInt("gid", 0) != 10) return;
+			if (tree.getInt("gid", 0) != g.gameID) return;
 
 			string action = tree.getString("a", "");
 

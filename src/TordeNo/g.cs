@@ -106,7 +106,7 @@ namespace TordeNo
         public static AdvertManager3 dorrarenAdvertManager = null;
         public static IntAdManager intAdManager = null;
 
-        public static OwnAds ownAds = new OwnAds(10, OwnAdsAgeRating.Age12);
+        public static OwnAds ownAds = new OwnAds(gameID, OwnAdsAgeRating.Age12);
 
 
 

@@ -46,12 +46,12 @@ class MenuMultiplayer:GenericMenu{
 
     void sendKeepalive()
     {
-        // Keepalive fields: "gid" 10 and "v" 1 must match the checks in processKeepalive, or peers
+        // Keepalive fields: "gid" and "v" must match the checks in processKeepalive, or peers
         // drop the message.
         KMLWriter kml=new KMLWriter(new System.IO.MemoryStream());
         kml.writeProperty("a","KA");
-        kml.writeProperty("gid",10);
-        kml.writeProperty("v",1);
+        kml.writeProperty("gid",g.gameID);
+        kml.writeProperty("v",OnlineGame.OnlineVersion);
         kml.writeProperty("uid",g.anonymousUserId);
         kml.writeProperty("st",1);
         kml.writeProperty("nm",getPlayerName());
@@ -65,8 +65,8 @@ class MenuMultiplayer:GenericMenu{
         // seed.
         KMLWriter kml=new KMLWriter(new System.IO.MemoryStream());
         kml.writeProperty("a","START");
-        kml.writeProperty("gid",10);
-        kml.writeProperty("v",1);
+        kml.writeProperty("gid",g.gameID);
+        kml.writeProperty("v",OnlineGame.OnlineVersion);
         kml.writeProperty("uid",g.anonymousUserId);
         kml.writeProperty("st",1);
         kml.writeProperty("nm",getPlayerName());
@@ -181,17 +181,17 @@ class MenuMultiplayer:GenericMenu{
     void processKeepalive(KMLTree tree)
     {
         // Messages from another game id are ignored.
-        if(tree.getInt("gid",0)!=10)
+        if(tree.getInt("gid",0)!=g.gameID)
         {
             // not our msg
             return ;
         }
 
-        // Any version other than 1 is dropped; only a higher one flags that an update is needed.
+        // Any other version is dropped; only a higher one flags that an update is needed.
         int v=tree.getInt("v",0);
-        if(v!=1)
+        if(v!=OnlineGame.OnlineVersion)
         {
-            if(v>1)
+            if(v>OnlineGame.OnlineVersion)
             {
                 // newer version
                 requiresUpdate=true;
@@ -241,13 +241,13 @@ class MenuMultiplayer:GenericMenu{
 
     void processStart(KMLTree tree)
     {
-        if(tree.getInt("gid",0)!=10)
+        if(tree.getInt("gid",0)!=g.gameID)
         {
             // not our msg
             return ;
         }
 
-        if(tree.getInt("v",0)!=1)
+        if(tree.getInt("v",0)!=OnlineGame.OnlineVersion)
         {
             return;
         }

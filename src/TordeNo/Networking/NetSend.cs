@@ -35,7 +35,7 @@ namespace TordeNo.Networking
         public static void hello()
         {
             KMLWriter kml = new KMLWriter(new MemoryStream());
-            kml.writeProperty("gameID", 10);
+            kml.writeProperty("gameID", g.gameID);
             kml.writeProperty("version", XNAMain.gameVersion);
             kml.writeProperty("device", string.Format("{0} {1}", PlatformInfo.getPhoneManufacturer(), PlatformInfo.getPhoneModel()));
             kml.writeProperty("osVer", PlatformInfo.getOSVersion());
@@ -60,7 +60,7 @@ namespace TordeNo.Networking
 
 		// Six space-separated fields sent as raw bytes to a fixed log URL rather than through the
 		// request queue.
-		string msg = string.Format("{0} {1} {2} {3} {4} {5}",clickType, NORMAL_CLICK, 10,  clickedGame, count, g.anonymousUserId);
+		string msg = string.Format("{0} {1} {2} {3} {4} {5}",clickType, NORMAL_CLICK, g.gameID,  clickedGame, count, g.anonymousUserId);
 		NetThread.addRawDataMessage("http://online.game-server.example/logs/log2.php", cpp.stringToBytes(msg), NetFlags.RawDataSend);
 	}
     public static void debugLog(int logLevel, string message,string messageType= "DEBUG_LOG")

@@ -82,7 +82,7 @@ namespace TordeNo.Networking
 					case "oai":
 						string oai = kml.readString();
 						g.ownAds.setConfigurationString(oai);
-						g.ownAds.reloadOwnAdInformation(10, g.cfg.country);
+						g.ownAds.reloadOwnAdInformation(g.gameID, g.cfg.country);
 						break;
 					case "time":
 						ServerTime.setServerTime(kml.readString());
