@@ -25,7 +25,7 @@ namespace Snippets
 		{
 			get
 			{
-				return new Vector2((float)(rect.X + rect.Width / 2), (float)(rect.Y + rect.Height / 2));
+				return new Vector2(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
 			}
 		}
 
@@ -33,7 +33,7 @@ namespace Snippets
 		{
 			get
 			{
-				return new Vector2((float)rect.Width, (float)(rect.Height));
+				return new Vector2(rect.Width, rect.Height);
 			}
 		}
 	}

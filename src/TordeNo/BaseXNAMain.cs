@@ -276,7 +276,7 @@ namespace TordeNo
             int cx = vp.Width;
             int cy = vp.Height;
             cy -= spaceForTopAdvert;
-            float fAspectRatio = (float)cx / (float)cy;
+            float fAspectRatio = (float)cx / cy;
             if (fAspectRatio < minAspectRatio || fAspectRatio > maxAspectRatio)
             {
                 fullScreenRender = true;
@@ -377,8 +377,8 @@ namespace TordeNo
             int cy = vp.Height;
             cy -= spaceForTopAdvert;
 
-            float sx = (float)cx / 480.0f;
-            float sy = (float)cy / 800.0f;
+            float sx = cx / 480.0f;
+            float sy = cy / 800.0f;
             float scale = Math.Min(sx, sy);
             letterboxWidth = (int)Math.Round(480.0f * scale);
             letterboxHeight = (int)Math.Round(800.0f * scale);

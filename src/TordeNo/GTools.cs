@@ -33,7 +33,7 @@ namespace TordeNo
             else
                 r = textureSize - currentPixel;
 
-            return (float)r / (float)sizePercent;
+            return (float)r / sizePercent;
         }
 
         public static Texture2D createShadowTexture()
@@ -112,7 +112,7 @@ namespace TordeNo
             Matrix cameraTrans = Matrix.Identity;
             // The scale maps GUI coordinates to the physical screen, so callers draw in the fixed
             // guiWidth by guiHeight space.
-            cameraTrans *= Matrix.CreateScale(new Vector3(((float)g.screenWidth / (float)g.guiWidth), ((float)g.screenHeight / (float)g.guiHeight), 1));
+            cameraTrans *= Matrix.CreateScale(new Vector3(((float)g.screenWidth / g.guiWidth), ((float)g.screenHeight / g.guiHeight), 1));
             if (blendState == null) blendState = BlendState.NonPremultiplied;
             if (samplerState == null) samplerState = SamplerState.LinearClamp;
             if (depthStencilState == null) depthStencilState = DepthStencilState.None;

@@ -323,7 +323,7 @@ namespace TordeNo
 
                 // Fraction of the way through the current level. Example: prev 1000, next 1500,
                 // shown 1250 gives 0.5, half the inner bar width.
-                float p = ((float)shownExp - prevLevel) / ((float)nextLevel - prevLevel);
+                float p = (shownExp - prevLevel) / ((float)nextLevel - prevLevel);
                 rect.Width = (int)(rect.Width * p);
                 RectangleDrawer.draw(g.guiSpriteBatch, rect, Microsoft.Xna.Framework.Color.Yellow);
 

@@ -136,7 +136,7 @@ namespace TordeNo
             int larg = (int)g.defaultFont.getTextWidth(text, PrintFlags.Scale, new Vector2(baseScale));
             if (larg > g.guiWidth)
             {
-                antipython = (float)g.guiWidth / (float)larg;
+                antipython = (float)g.guiWidth / larg;
             }
             float scale = baseScale;
             if (currentTime < this.timeToScale)

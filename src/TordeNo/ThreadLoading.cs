@@ -73,8 +73,8 @@ namespace TordeNo
             for (int i = 0; i < colors.Count(); i++)
             {
                 maxColor = Math.Max(colors[i].R, colors[i].G);
-                maxColor = Math.Max((int)colors[i].B, maxColor);
-                colors[i] = new Color((int)colors[i].R, (int)colors[i].G, (int)colors[i].B, maxColor);
+                maxColor = Math.Max(colors[i].B, maxColor);
+                colors[i] = new Color(colors[i].R, colors[i].G, colors[i].B, maxColor);
             }
             tex.SetData(colors);
         }

@@ -28,7 +28,7 @@ class Button1{
             width=(int)f.getTextWidth(text,PrintFlags.None)+12;
         }
 
-        x-=(int)(width/2);
+        x-=width/2;
 
         RectangleDrawer.draw(g.spriteBatch,new Rectangle(x,y,width,32),buttonBaseColor[color],-1);
         f.setDefaultColor(Color.Yellow);

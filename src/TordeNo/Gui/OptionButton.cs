@@ -27,7 +27,7 @@ class OptionButton{
             width=220;
         }
 
-        x-=(int)(width/2);
+        x-=width/2;
 
         Rectangle rect=new Rectangle(x,y+10,width,50);
         RectangleDrawer.draw(g.guiSpriteBatch,rect,new Color(96,96,96), -1);
@@ -52,7 +52,7 @@ class OptionButton{
     {
 	    KFont4 f=g.defaultFont;
 	    int width=_width;
-	    x-=(int)(width/2);
+	    x-=width/2;
 
 	    f.setScale(0.9f);
 	    f.print(g.spriteBatch,x+(width/2)+1,y+9,text,PrintFlags.CenteredScale|PrintFlags.Shadow);
