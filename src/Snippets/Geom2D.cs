@@ -100,8 +100,7 @@ namespace Snippets
 			mu=segment/hip2;
 
 			Vector2 colPoint=line.pos+line.dir*mu;
-			float distSqr = Vector2.DistanceSquared(point, colPoint);
-			return distSqr;
+			return Vector2.DistanceSquared(point, colPoint);
 		}
 
 		/**

@@ -251,7 +251,6 @@ namespace TordeNo {
 
 			float y = -world.Y - g.partida.screenPos.Y;
 			y *= g.metersToPixels;
-			y += 0;
 
 			return new Vector2(x, y);
 		}
@@ -275,8 +274,7 @@ namespace TordeNo {
 
 			int i;
 
-			float dt = 1f/90f;
-			dt = g.tordeNoTime.secondsThisFrame / 1.5f;
+			float dt = g.tordeNoTime.secondsThisFrame / 1.5f;
 
 			if(g.allowUpdate) {
 				int divs = 4;

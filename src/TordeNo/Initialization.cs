@@ -63,10 +63,8 @@ namespace TordeNo
             
             g.cfg.adCfg.setDefaultAdvertString(B64.dec(advert, true));
             Globals.dorrarenAdvertManager = new AdvertManager3(ref g.cfg.adCfg);
-            // The converted size is overwritten on the next line; the advert area is set in 480x80
-            // GUI units.
-            Vector2 sizes = GTools.guiToScreen(new Vector2(480, 80));
-            sizes = new Vector2(480, 80);
+            // The advert area is set in 480x80 GUI units.
+            Vector2 sizes = new Vector2(480, 80);
             Globals.dorrarenAdvertManager.setAdvertPosition(new Rectangle(0, 0, (int)sizes.X, (int)sizes.Y));
             var admobSize = Android.Gms.Ads.AdSize.Banner;
             // Tablets get a wider banner: full banner below 1200 pixels of screen width,

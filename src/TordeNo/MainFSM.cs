@@ -55,9 +55,8 @@ namespace TordeNo
 			g.screenWidth = g.GraphicsDevice.PresentationParameters.BackBufferWidth;
 			g.screenHeight = g.GraphicsDevice.PresentationParameters.BackBufferHeight;
 			
-			// The aspect ratio is computed but the GUI is always laid out on a fixed 480x800
-			// portrait canvas, whatever the back buffer size.
-			var quot = (double)g.screenWidth / (double)g.screenHeight;
+			// The GUI is always laid out on a fixed 480x800 portrait canvas, whatever the back
+			// buffer size.
 			g.guiWidth = 480;
 			g.guiHeight = 800;
 		}
