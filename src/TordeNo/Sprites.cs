@@ -11,14 +11,14 @@ namespace TordeNo
     /// </summary>
     class BombSprite : GameSprite
     {
-        enum StarStatus
+        enum SpriteStatus
         {
             Pulsing,
             ToScore,
             Die,
         }
 
-        StarStatus status;
+        SpriteStatus status;
         float statusTime;
         Vector2 initialPos;
         float baseScale;
@@ -29,7 +29,7 @@ namespace TordeNo
         public BombSprite(float _baseScale)
         {
             baseScale = scale = _baseScale;
-            status = StarStatus.Pulsing;
+            status = SpriteStatus.Pulsing;
             statusTime = 0;
         }
 
@@ -41,12 +41,12 @@ namespace TordeNo
             float dt = g.tordeNoTime.secondsThisFrame;
             switch (status)
             {
-                case StarStatus.Pulsing:
+                case SpriteStatus.Pulsing:
                     {
                         statusTime += dt;
                         if (statusTime >= PulseTime)
                         {
-                            status = StarStatus.ToScore;
+                            status = SpriteStatus.ToScore;
                             statusTime = 0;
                             initialPos = position;
                             scale = baseScale;
@@ -59,7 +59,7 @@ namespace TordeNo
                         }
                     }
                     break;
-                case StarStatus.ToScore:
+                case SpriteStatus.ToScore:
                     {
                         statusTime += dt;
                         Vector2 finalPos = new Vector2(g.guiWidth - 50, 130);
@@ -76,7 +76,7 @@ namespace TordeNo
                         {
                             p = 1;
                             mustBeRemoved = true;
-                            status = StarStatus.Die;
+                            status = SpriteStatus.Die;
                             
                             if(!g.partida.freeFallMode)
                             {
@@ -169,14 +169,14 @@ namespace TordeNo
     /// </summary>
     class StarSprite : GameSprite
     {
-        enum StarStatus
+        enum SpriteStatus
         {
             Pulsing,
             ToScore,
             Die,
         }
 
-        StarStatus status;
+        SpriteStatus status;
         float statusTime;
         Vector2 initialPos;
         float baseScale;
@@ -187,7 +187,7 @@ namespace TordeNo
         public StarSprite(float _baseScale)        
         {
             baseScale = scale = _baseScale;
-            status = StarStatus.Pulsing;
+            status = SpriteStatus.Pulsing;
             statusTime = 0;
         }
 
@@ -196,12 +196,12 @@ namespace TordeNo
             float dt = g.tordeNoTime.secondsThisFrame;
             switch(status)
             {
-                case StarStatus.Pulsing:
+                case SpriteStatus.Pulsing:
                     {
                         statusTime += dt;
                         if(statusTime>=PulseTime)
                         {
-                            status = StarStatus.ToScore;
+                            status = SpriteStatus.ToScore;
                             statusTime = 0;
                             initialPos = position;
                             scale = baseScale;
@@ -212,7 +212,7 @@ namespace TordeNo
                         }
                     }
                     break;
-                case StarStatus.ToScore:
+                case SpriteStatus.ToScore:
                     {
                         statusTime += dt;
                         Vector2 finalPos = new Vector2(g.guiWidth-100,120);
@@ -225,7 +225,7 @@ namespace TordeNo
                         {
                             p = 1;
                             mustBeRemoved = true;
-                            status = StarStatus.Die;
+                            status = SpriteStatus.Die;
                             g.game.addNewStar();
                         }
 
@@ -251,14 +251,14 @@ namespace TordeNo
     /// </summary>
     class TextSprite : GameSprite
     {
-        enum StarStatus
+        enum SpriteStatus
         {
             Pulsing,
             ToScore,
             Die,
         }
 
-        StarStatus status;
+        SpriteStatus status;
         float statusTime;
         string text;
         int scorePlus;
@@ -273,7 +273,7 @@ namespace TordeNo
             scorePlus = _scorePlus;
             text = _text;
             baseScale = scale = _baseScale;
-            status = StarStatus.Pulsing;
+            status = SpriteStatus.Pulsing;
             statusTime = 0;
         }
 
@@ -282,12 +282,12 @@ namespace TordeNo
             float dt = g.tordeNoTime.secondsThisFrame;
             switch (status)
             {
-                case StarStatus.Pulsing:
+                case SpriteStatus.Pulsing:
                     {
                         statusTime += dt;
                         if (statusTime >= PulseTime)
                         {
-                            status = StarStatus.ToScore;
+                            status = SpriteStatus.ToScore;
                             statusTime = 0;
                             initialPos = position;
                             scale = baseScale;
@@ -298,7 +298,7 @@ namespace TordeNo
                         }
                     }
                     break;
-                case StarStatus.ToScore:
+                case SpriteStatus.ToScore:
                     {
                         statusTime += dt;
                         Vector2 finalPos = new Vector2(200,110);
@@ -308,7 +308,7 @@ namespace TordeNo
                         {
                             p = 1;
                             mustBeRemoved = true;                          
-                            status = StarStatus.Die;
+                            status = SpriteStatus.Die;
                             g.partida.rawScore += scorePlus;
                         }
 

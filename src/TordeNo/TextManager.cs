@@ -130,13 +130,13 @@ namespace TordeNo
         public void draw()
         {
             int ypos = g.guiHeight - 100;
-            float antipython = 1;
+            float horizontalSqueeze = 1;
             // Text wider than the GUI is squeezed only horizontally by guiWidth / width, so its
             // height is kept.
             int larg = (int)g.defaultFont.getTextWidth(text, PrintFlags.Scale, new Vector2(baseScale));
             if (larg > g.guiWidth)
             {
-                antipython = (float)g.guiWidth / larg;
+                horizontalSqueeze = (float)g.guiWidth / larg;
             }
             float scale = baseScale;
             if (currentTime < this.timeToScale)
@@ -155,7 +155,7 @@ namespace TordeNo
             }
 
             g.defaultFont.setDefaultColor(new Color(1f, 1f, 1f, alpha));
-            g.defaultFont.setScale(new Vector2(scale * antipython, scale));
+            g.defaultFont.setScale(new Vector2(scale * horizontalSqueeze, scale));
             // While fading out, the text slides down by up to 60 pixels as alpha falls to zero.
             ypos += (int)((1 - alpha) * 60);
             g.defaultFont.print(g.guiSpriteBatch, g.guiWidth / 2, ypos, text, PrintFlags.Scale | PrintFlags.HCenter | PrintFlags.VCenter);
